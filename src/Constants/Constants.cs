@@ -1,0 +1,9 @@
+namespace DataDownloader.Constants
+{
+    /// <summary>
+    /// Empty; it holds no constants yet.
+    /// </summary>
+    class Constants
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DataDownloader.Constants
+{
+    public static class Entities
+    {
+        public const string WindogFileLogger = "FileLogger";
+    }
+}
