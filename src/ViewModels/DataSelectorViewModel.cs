@@ -889,9 +889,6 @@ namespace DataDownloader.ViewModels
 			ProxyPortString = tempPortNumber.ToString();
 			ProxyAddress = tempProxyIP;
 
-			//Update the main view with the selected data product via messenger
-			MessengerInstance.Send<string>(tempDataProduct, "MessengerSelectedDataSourceChange");
-
 			//Update the radio buttons to match the currenty selected product.
 			if (tempDataProduct == "MERRA2" || tempDataProduct == "" || tempDataProduct == "MERRA1")
 			{
@@ -907,6 +904,9 @@ namespace DataDownloader.ViewModels
 				IsMerra2Checked = false;
 				IsEra5Checked = true;
 			}
+
+			//Update the main view with the selected data product via messenger
+			MessengerInstance.Send<string>(SelectedDataSourceEnum.ToString(), "MessengerSetProductType");
 			AreOrdersBeingProcessed = false;
 		}
 

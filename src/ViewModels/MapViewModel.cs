@@ -109,7 +109,8 @@ namespace DataDownloader.ViewModels
             // Recieve information from the Download view to move the map
             MessengerInstance.Register<Location>(this, "MessengerUpdateMapViaTextBoxes", (enteredLocationCoordinate) =>
             {
-                UpdateCenterMapPinCoordinate(enteredLocationCoordinate);
+                // The setter moves the center pin and tells the data selector.
+                CenterOfMapCoordinate = enteredLocationCoordinate;
             }, false);
 
             // Set the selected product type to show selected grid pushpins
@@ -512,12 +513,11 @@ namespace DataDownloader.ViewModels
 
             // Once all of the validation is done, set the rest of the variables we need on opening
             _mapModeSelected = new RoadMode();
-            // The pins above were built before this line, while the source was still the default
-            // value, so CreatePinInformationCollection used MERRA2; from here on the source is
-            // MERRA1 until another source is chosen.
+            // The pins above were built on MERRA2, the source the data selector opens on, so the
+            // source stays MERRA2 until another source is chosen.
             _mapZoomLevel = 8;
             _isRoadMapSelected = true;
-            _selectedDataSource = MapDataSource.MERRA1;
+            _selectedDataSource = MapDataSource.MERRA2;
             // Assigned after the pins are built, so the first query already found zero and used
             // 200 from GetMapData.
             _pushPinAmountToDisplay = 200;
