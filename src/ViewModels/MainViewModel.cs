@@ -21,6 +21,7 @@ namespace DataDownloader.ViewModels
             // The map must exist before the data selector, which sends the saved product while it is built.
             Map = new MapViewModel();
             DataSelector = new DataSelectorViewModel();
+            RequestedData = new RequestedDataViewModel();
 
             // The data selector missed the centre that the map sent while it was built.
             Messenger.Default.Send<Location>(Map.CenterOfMapCoordinate, "MessengerCenterCoordinate");
@@ -29,6 +30,8 @@ namespace DataDownloader.ViewModels
         public MapViewModel Map { get; private set; }
 
         public DataSelectorViewModel DataSelector { get; private set; }
+
+        public RequestedDataViewModel RequestedData { get; private set; }
 
         /// <summary>
         ///     hands the saved account and proxy on

@@ -6,7 +6,8 @@ using GalaSoft.MvvmLight.Messaging;
 namespace DataDownloader.Views
 {
     /// <summary>
-    ///     the map, the data selector beside it, and the messages that only the user can be told
+    ///     the map, the data selector beside it, the requested-data list, and the messages that
+    ///     only the user can be told
     /// </summary>
     public partial class MainWindow : Window
     {
