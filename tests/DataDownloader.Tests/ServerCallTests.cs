@@ -111,7 +111,8 @@ namespace DataDownloader.Tests
             CartItem item = PlaceOrder();
             Thread.Sleep(1100);
             string fileName = ItemStatus(item.item_id).cart_data_list[0];
-            string localFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "\\" + "data.txt");
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string localFile = Path.Combine(folder, "data.txt");
             try
             {
                 Assert.True(_helper.DownloadFileFromServer(User, Pass, item.item_id, fileName, localFile, WDDHelpers.GetFileHeader(), _noProxy));
@@ -124,7 +125,7 @@ namespace DataDownloader.Tests
             }
             finally
             {
-                Directory.Delete(Path.GetDirectoryName(localFile), true);
+                Directory.Delete(folder, true);
             }
         }
 
