@@ -355,8 +355,9 @@ namespace DataDownloader.Helpers
                         writer.WriteElementString("itemid", o.ItemID.ToString());
                         writer.WriteElementString("product_type", o.ProductType);
                         writer.WriteElementString("start_time", o.StartTime);
-                        writer.WriteElementString("latitude", o.Latitude.ToString("G17"));
-                        writer.WriteElementString("longitude", o.Longitude.ToString("G17"));
+                        // Always use the invariant culture when serializing double to string
+                        writer.WriteElementString("latitude", o.Latitude.ToString("G17", CultureInfo.InvariantCulture));
+                        writer.WriteElementString("longitude", o.Longitude.ToString("G17", CultureInfo.InvariantCulture));
                         writer.WriteElementString("processed", o.Status.ToString());
                         writer.WriteElementString("li_start_time", o.LargeIntegerStartTime.ToString());
 
@@ -543,7 +544,7 @@ namespace DataDownloader.Helpers
                             double longValue = -1;
 
                             // Try to get the double out, if we can't get it then we just set it to -1
-                            if (!double.TryParse(reader.ReadString(), out longValue))
+                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out longValue))
                             {
                                 longValue = -1;
                             }
@@ -557,7 +558,7 @@ namespace DataDownloader.Helpers
                             longValue = -1;
 
                             // Try to get the double out, if we can't get it then we just set it to -1
-                            if (!double.TryParse(reader.ReadString(), out longValue))
+                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out longValue))
                             {
                                 longValue = -1;
                             }
@@ -597,7 +598,7 @@ namespace DataDownloader.Helpers
                                 // Only read the endelement if it's not an empty element 
                                 reader.ReadEndElement();
                             }
-                            else
+                            else if (reader.IsStartElement("file_name"))
                             {
                                 reader.Read();
                             }

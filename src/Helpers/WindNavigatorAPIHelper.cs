@@ -410,7 +410,7 @@ namespace DataDownloader.Helpers
                     if (r2.response_status.status != -6)
                     {
                         // Test for bad username/password combo
-                        if (r2.response_status.message.IndexOf("Incorrect user\\/pass") >= 0)
+                        if (r2.response_status.message.IndexOf("Incorrect user/pass") >= 0)
                         {
                             if (MessageBox.Show("No Windnavigator account matches the username and/or password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", "Windographer Data Downloader 5.0.1", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                             {
@@ -446,7 +446,7 @@ namespace DataDownloader.Helpers
             // Check if we can send a message and whether there is an issue with a proxy 
             if (!SendJSONMessageToServer(message, ref response, proxySettings))
             {
-                MessageBox.Show("Windographer Data Downloader cannot connect to the Windnavigator server.\\n\\nIf you are behind a firewall, on a corporate network with a proxy, or using a VPN connection that could be blocking communication please try connecting using a network without such limitations.\\n\\nPlease contact support@vendor.example if the problem persists.", "Windographer Data Downloader");
+                MessageBox.Show("Windographer Data Downloader cannot connect to the Windnavigator server.\n\nIf you are behind a firewall, on a corporate network with a proxy, or using a VPN connection that could be blocking communication please try connecting using a network without such limitations.\n\nPlease contact support@vendor.example if the problem persists.", "Windographer Data Downloader");
                 return false;
             }
 
@@ -473,7 +473,17 @@ namespace DataDownloader.Helpers
             }
             else
             {
-                MessageBox.Show(JsonConvert.DeserializeObject<JToken>(response)["message"].ToString(), "Windographer Data Downloader");
+                // No answer, or one that is not the server's JSON (a proxy's error page, say), has no
+                // message of its own, so it is reported as a failed connection
+                JObject errorObject = null;
+                try
+                {
+                    errorObject = JObject.Parse(response);
+                }
+                catch (JsonReaderException)
+                {
+                }
+                MessageBox.Show(errorObject?["message"]?.ToString() ?? "Windographer Data Downloader cannot connect to the Windnavigator server.\n\nIf you are behind a firewall, on a corporate network with a proxy, or using a VPN connection that could be blocking communication please try connecting using a network without such limitations.\n\nPlease contact support@vendor.example if the problem persists.", "Windographer Data Downloader");
                 return false;
             }
         }

@@ -559,6 +559,9 @@ namespace DataDownloader.ViewModels
 				catch (Exception e)
 				{
 					System.Console.WriteLine(e);
+					// Text that is not a number reverts to the map's coordinates, as an empty entry does.
+					EnteredLatitudeCoordinate = LatitudeCoordinate;
+					EnteredLongitudeCoordinate = LongitudeCoordinate;
 				}
 			}
 		}
@@ -608,15 +611,26 @@ namespace DataDownloader.ViewModels
 				catch (Exception e)
 				{
 					System.Console.WriteLine(e);
+					// Text that is not a number reverts to the map's coordinates, as an empty entry does.
+					EnteredLatitudeCoordinate = LatitudeCoordinate;
+					EnteredLongitudeCoordinate = LongitudeCoordinate;
 				}
 			}
 		}
 		#endregion
 
 		#region Methods
-		private void RequestDataSet()
+		private async void RequestDataSet()
 		{
-			RequestDataSetFromServer();
+			// Awaited so that an error in a server call reaches the user instead of being lost.
+			try
+			{
+				await RequestDataSetFromServer();
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(e.Message, "Windographer Data Downloader");
+			}
 		}
 
 		private void OpeningStart()
@@ -678,9 +692,8 @@ namespace DataDownloader.ViewModels
 			
 			if (!string.IsNullOrEmpty(SelectedLatitudeCoordinate))
 			{
-				// A non-null password passes this test even when it is empty. An empty account
-				// name with an empty password still reaches the server.
-				if (!string.IsNullOrEmpty(AccountName) || EnteredPassword != null)
+				// Both the account name and the password are needed.
+				if (!string.IsNullOrEmpty(AccountName) && !string.IsNullOrEmpty(EnteredPassword))
 				{
 					// The hourglass scope covers every server call in this request.
 					using (new HourGlass())

@@ -127,8 +127,8 @@ namespace DataDownloader.ViewModels
             }, false);
 
             // Each pin sends its location here whenever its selection flag changes, including when
-            // it is cleared, so this holds the last pin that changed rather than only the selected
-            // one.
+            // it is cleared; the selection message that follows clears it again for a cleared pin,
+            // so this holds only the selected pin.
             MessengerInstance.Register<Location>(this, "MessengerUpdateDataSelectorPinLocation", (selectedPushPinLocation) =>
             {
                 SetSelectedPushPinLocation(selectedPushPinLocation);
@@ -400,9 +400,8 @@ namespace DataDownloader.ViewModels
             // 20 is the max zoom level
             if (MapZoomLevel < 20)
             {
-                // The check happens before the step, so from 19.9 one click reaches 20.1, just
-                // above the limit.
-                MapZoomLevel += 0.2;
+                // The last step stops at the limit, so from 19.9 one click reaches 20.
+                MapZoomLevel = Math.Min(MapZoomLevel + 0.2, 20);
             }
         }
 
@@ -414,8 +413,8 @@ namespace DataDownloader.ViewModels
             // 0 is the min zoom level
             if (MapZoomLevel > 0)
             {
-                // From 0.1 one click gives -0.1, because the check happens before subtracting.
-                MapZoomLevel -= 0.2;
+                // From 0.1 one click gives 0, because the last step stops at the limit.
+                MapZoomLevel = Math.Max(MapZoomLevel - 0.2, 0);
             }
         }
 
@@ -460,11 +459,13 @@ namespace DataDownloader.ViewModels
             // two values were found.
             if (isGridPointAndFileToCreatePresent && cmdLineArguments.Count == 2)
             {
-                // Invariant culture makes the decimal separator a dot on every machine; Convert
-                // throws FormatException on text that is not a number.
-                double gridLatCmdLine = Convert.ToDouble(cmdLineArguments[0], CultureInfo.InvariantCulture);
-                double gridLongCmdLine = Convert.ToDouble(cmdLineArguments[1], CultureInfo.InvariantCulture);
-                if (helpers.AreGridCoordinatesValid(gridLatCmdLine, gridLongCmdLine))
+                // Invariant culture makes the decimal separator a dot on every machine; text that
+                // is not a number is treated as invalid coordinates.
+                double gridLatCmdLine;
+                double gridLongCmdLine;
+                bool areNumbers = double.TryParse(cmdLineArguments[0], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out gridLatCmdLine)
+                    & double.TryParse(cmdLineArguments[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out gridLongCmdLine);
+                if (areNumbers && helpers.AreGridCoordinatesValid(gridLatCmdLine, gridLongCmdLine))
                 {
                     CenterOfMapCoordinate = new Location(gridLatCmdLine, gridLongCmdLine);
                     CenterMapPushPinCoordinate = new Location(gridLatCmdLine, gridLongCmdLine);
@@ -719,6 +720,14 @@ namespace DataDownloader.ViewModels
         {
             // Follows the selection state sent by a pushpin.
             IsPleaseSelectGridPointTabVisible = isSelected;
+
+            // A cleared pin has just sent its location, so it is dropped here and in the data
+            // selector; nothing stays marked for the slider or ordered by the request.
+            if (!isSelected)
+            {
+                SelectedPinPointLocation = null;
+                MessengerInstance.Send<bool>(true, "MessengerClearSelectedPushPinCoordinate");
+            }
         }
 
         private void SetSelectedPushPinLocation(Location ppl)

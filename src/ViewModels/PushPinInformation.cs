@@ -111,17 +111,18 @@ namespace DataDownloader.ViewModels
 
         /// <summary>
         /// The clear message resets every pin in the map collection, this pin included, before the
-        /// toggle, so a pin that was selected is cleared by the message and then set true again by
-        /// the toggle.
+        /// toggle, so the toggle starts from the state this pin had before the message.
         /// </summary>
         private void OpenPushPinInformationView()
         {
+            bool wasSelected = IsPushPinSelected;
+
             // ANOTHER VERY IMPORTANT MESSAGE, THE INFORMATION VIEW BOOLEAN MESSAGE
             // SIGNAL THIS MESSAGE FIRST SO THAT THE OTHER PUSH PIN INFORMATIONS CAN BE REMOVED FROM THE SELECTED LOCATION
             MessengerInstance.Send<bool>(true, "MessengerClearIsSelectedCollectionCommand");
 
             // COMMAND TO ADJUST THE HOVER VIEW
-            IsPushPinSelected = !IsPushPinSelected;
+            IsPushPinSelected = !wasSelected;
         }
     }
 }
