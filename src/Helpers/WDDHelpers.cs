@@ -63,7 +63,7 @@ namespace DataDownloader.Helpers
 
             if (productType != null)
             {
-                productTypeForFileName = System.Text.RegularExpressions.Regex.Replace(productType, "[^a-zA-Z0-9]", "");
+                productTypeForFileName = Regex.Replace(productType, "[^a-zA-Z0-9]", "");
             }
 
             return "Windnavigator_" + productTypeForFileName + "_" + latStr + "_" + lonStr + ".txt";
@@ -112,18 +112,18 @@ namespace DataDownloader.Helpers
                 return; //product type was not found 
             }
 
-            double westMostLat = lon - (horizontal / 2.0);
-            double eastMostLat = lon + (horizontal / 2.0);
+            double westMostLon = lon - (horizontal / 2.0);
+            double eastMostLon = lon + (horizontal / 2.0);
             double southMostLat = lat - (vertical / 2.0);
             double northMostLat = lat + (vertical / 2.0);
 
             // Lat/lon oddities -180 is -180 but 360 is 0 
 
             // Bounding Box Clipping the Circle 
-            int westMostLon = (int)Math.Floor((westMostLat / lonRes) + 1); //always round up 
-            int eastMostLon = (int)Math.Floor((eastMostLat / lonRes)); //always round down + 1
-            int northMostLon = (int)Math.Floor((southMostLat / latRes) + 1); //always round up 
-            int southMostLon = (int)Math.Floor((northMostLat / latRes)); //always round down  + 1
+            int westMostX = (int)Math.Floor((westMostLon / lonRes) + 1); //always round up 
+            int eastMostX = (int)Math.Floor((eastMostLon / lonRes)); //always round down + 1
+            int southMostY = (int)Math.Floor((southMostLat / latRes) + 1); //always round up 
+            int northMostY = (int)Math.Floor((northMostLat / latRes)); //always round down  + 1
 
             // Ensure the points are cleared
             if (points.Count > 0)
@@ -131,9 +131,9 @@ namespace DataDownloader.Helpers
                 points.Clear();
             }
 
-            for (int x = westMostLon; x <= eastMostLon; x++)
+            for (int x = westMostX; x <= eastMostX; x++)
             {
-                for(int y = northMostLon; y <= southMostLon; y++)
+                for(int y = southMostY; y <= northMostY; y++)
                 {
                     GridPoint p = new GridPoint();
                     if(ConvertXYToLatLon(productType, x, y, ref p))
@@ -319,7 +319,7 @@ namespace DataDownloader.Helpers
         }
         
         /// <summary>
-        /// Exports the order information to the settings XML file.  Creates the file if 
+        /// Exports the order information to the orders XML file.  Creates the file if 
         /// it doesn't exist and creates the folder directory if it doesn't exist.
         /// </summary>
         /// <returns>True if successful; otherwise false</returns>
@@ -541,30 +541,30 @@ namespace DataDownloader.Helpers
                             // Latitude
                             reader.ReadStartElement("latitude");
 
-                            double longValue = -1;
+                            double doubleValue = -1;
 
                             // Try to get the double out, if we can't get it then we just set it to -1
-                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out longValue))
+                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out doubleValue))
                             {
-                                longValue = -1;
+                                doubleValue = -1;
                             }
 
                             reader.ReadEndElement();
-                            order.Latitude = longValue;
+                            order.Latitude = doubleValue;
 
                             // Longitude
                             reader.ReadStartElement("longitude");
 
-                            longValue = -1;
+                            doubleValue = -1;
 
                             // Try to get the double out, if we can't get it then we just set it to -1
-                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out longValue))
+                            if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out doubleValue))
                             {
-                                longValue = -1;
+                                doubleValue = -1;
                             }
 
                             reader.ReadEndElement();
-                            order.Longitude = longValue;
+                            order.Longitude = doubleValue;
 
                             // Processed
                             reader.ReadStartElement("processed");
@@ -655,7 +655,7 @@ namespace DataDownloader.Helpers
                         reader.ReadStartElement("latitude");
 
                         // Always use the invariant culture when de-serializing string to double
-                        if (!double.TryParse(reader.ReadString().ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
+                        if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
                         {
                             lat = 0;
                         }
@@ -666,7 +666,7 @@ namespace DataDownloader.Helpers
                         reader.ReadStartElement("longitude");
 
                         // Always use the invariant culture when de-serializing string to double
-                        if (!double.TryParse(reader.ReadString().ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out lon))
+                        if (!double.TryParse(reader.ReadString(), NumberStyles.Any, CultureInfo.InvariantCulture, out lon))
                         {
                             lon = 0;
                         }
