@@ -26,7 +26,7 @@ namespace DataDownloader.ViewModels
 		private string _enteredLatitudeCoordinate;
 		private string _enteredLongitudeCoordinate;
 		private Location _enteredLocationCoordinates;
-		private string _selectedlatitudeCoordinate;
+		private string _selectedLatitudeCoordinate;
 		private string _selectedLongitudeCoordinate;
 		private bool _isMerra1Checked;
 		private bool _isMerra2Checked;
@@ -193,12 +193,12 @@ namespace DataDownloader.ViewModels
 
 		public string SelectedLatitudeCoordinate
 		{
-			get { return _selectedlatitudeCoordinate; }
+			get { return _selectedLatitudeCoordinate; }
 			set
 			{
-				if (value != _selectedlatitudeCoordinate)
+				if (value != _selectedLatitudeCoordinate)
 				{
-					_selectedlatitudeCoordinate = value;
+					_selectedLatitudeCoordinate = value;
 					RaisePropertyChanged("SelectedLatitudeCoordinate");
 				}
 			}
@@ -532,7 +532,7 @@ namespace DataDownloader.ViewModels
 					}
 					else if (objValue.Contains("S"))
 					{//contains South
-						EnteredLatitudeCoordinate = "-" + Regex.Replace(objValue, "[^0-9.]", ""); ;
+						EnteredLatitudeCoordinate = "-" + Regex.Replace(objValue, "[^0-9.]", "");
 					}
 					else
 					{//No letter direction
@@ -582,11 +582,11 @@ namespace DataDownloader.ViewModels
 					// "W" is tested before "E". For example, "105.2W" becomes "-105.2".
 					if (objValue.Contains("W"))
 					{//contains West
-						EnteredLongitudeCoordinate = "-" + Regex.Replace(objValue, "[^0-9.]", ""); ;
+						EnteredLongitudeCoordinate = "-" + Regex.Replace(objValue, "[^0-9.]", "");
 					}
 					else if (objValue.Contains("E"))
 					{//contains East
-						EnteredLongitudeCoordinate = Regex.Replace(objValue, "[^0-9.]", ""); ;
+						EnteredLongitudeCoordinate = Regex.Replace(objValue, "[^0-9.]", "");
 					}
 					else
 					{//No letter direction
@@ -710,16 +710,11 @@ namespace DataDownloader.ViewModels
 									bool result = await Task.Run(()=>helper.RequestDataByLatLonFromServer(stringDatasource,
 										Convert.ToDouble(selectedLat), Convert.ToDouble(selectedLon), AccountName, EnteredPassword,
 										ref order, ref item, ps));
-									// order and item are filled in through the ref arguments
-									// inside the Task.Run lambda. They are copied only after the
-									// await, once the call has finished writing them.
-									int localOrder = order;
-									int localItem = item;
 
 									if (result)
 									{
-										requestedData.Order = localOrder;
-										requestedData.ItemId = localItem;
+										requestedData.Order = order;
+										requestedData.ItemId = item;
 										requestedData.Requested = DateTime.Now;
 										requestedData.RequestedDateTimeFormatted = DateTime.Now.ToString(wddHelper.GetDateFormatWithTime());
 										requestedData.Product = selectedStringDataSource;
@@ -753,13 +748,11 @@ namespace DataDownloader.ViewModels
 										bool result = await Task.Run(()=>helper.RequestDataByLatLonFromServer(stringDatasource,
 											Convert.ToDouble(selectedLat), Convert.ToDouble(selectedLon), AccountName, EnteredPassword,
 											ref order, ref item, ps));
-										int localOrder = order;
-										int localItem = item;
 
 										if (result)
 										{
-											requestedData.Order = localOrder;
-											requestedData.ItemId = localItem;
+											requestedData.Order = order;
+											requestedData.ItemId = item;
 											requestedData.Requested = DateTime.Now;
 											requestedData.RequestedDateTimeFormatted = DateTime.Now.ToString(wddHelper.GetDateFormatWithTime());
 											requestedData.Product = SelectedDataSourceEnum.ToString();
@@ -846,7 +839,7 @@ namespace DataDownloader.ViewModels
 			FileFunctions fileFunctions = new FileFunctions();
 
 			//Settings read back from the settings file.
-			int maxRequestsPerMonth = 0;
+			int schema = 0;
 			double tempCoordinateLat = 0.0;
 			double tempCoordinateLon = 0.0;
 			string tempUsername = "";
@@ -857,7 +850,7 @@ namespace DataDownloader.ViewModels
 			int tempMapType = 0;
 			string tempDataProduct = "";
 
-			wddHelper.ImportSettingsFromFile(ref maxRequestsPerMonth, ref tempCoordinateLat, ref tempCoordinateLon,
+			wddHelper.ImportSettingsFromFile(ref schema, ref tempCoordinateLat, ref tempCoordinateLon,
 							ref tempUsername, ref tempPassword, ref tempIsManualProxy, ref tempPortNumber,
 							ref tempProxyIP, ref tempMapType, ref tempDataProduct);
 
@@ -969,8 +962,8 @@ namespace DataDownloader.ViewModels
 			//Set selected data source-- selectedDataSourceEnum
 			string selectedProductString = "";
 
-			// Both maxRequests and the first argument are fixed at 1 on export.
-			int maxRequests = 1;
+			// Both mapType and the first argument are fixed at 1 on export.
+			int mapType = 1;
 			if (SelectedDataSourceEnum == MapDataSource.MERRA1)
 			{
 				selectedProductString = "MERRA1";
@@ -986,7 +979,7 @@ namespace DataDownloader.ViewModels
 
 			wddHelper.ExportSettingsToFile(1, System.Convert.ToDouble(LatitudeCoordinate),
 				System.Convert.ToDouble(LongitudeCoordinate), usr, pwd, IsManualSettingsChecked,
-				_proxyPortInt, ProxyAddress, maxRequests, selectedProductString);
+				_proxyPortInt, ProxyAddress, mapType, selectedProductString);
 
 		}
 

@@ -432,20 +432,20 @@ namespace DataDownloader.ViewModels
             // These locals only receive values from the settings import; only the grid latitude
             // and longitude are used here.
             WDDHelpers helpers = new WDDHelpers();
-            int gridVersion = 0;
+            int schema = 0;
             double gridLat = 0.0;
             double gridLong = 0.0;
-            string productType = "";
-            string directoryPath = "";
-            bool clearProductDestinationFolder = false;
-            int dateTimeFlag = 0;
-            string buildDateStartDate = "";
-            int numOfDays = 0;
-            string fileTypeToCreate = "";
+            string username = "";
+            string password = "";
+            bool proxySetting = false;
+            int proxyPort = 0;
+            string proxyAddress = "";
+            int selectedMapType = 0;
+            string selectedProductType = "";
 
             // We have inputs from the command line to keep in mind here
             // All of the settings are from the XML file
-            bool xmlSuccessfulImport = helpers.ImportSettingsFromFile(ref gridVersion, ref gridLat, ref gridLong, ref productType, ref directoryPath, ref clearProductDestinationFolder, ref dateTimeFlag, ref buildDateStartDate, ref numOfDays, ref fileTypeToCreate);
+            bool xmlSuccessfulImport = helpers.ImportSettingsFromFile(ref schema, ref gridLat, ref gridLong, ref username, ref password, ref proxySetting, ref proxyPort, ref proxyAddress, ref selectedMapType, ref selectedProductType);
 
             // Now we do things concerning the command line
             FileFunctions fileFunctions = new FileFunctions();
