@@ -1,3 +1,4 @@
+using DataDownloader.Constants;
 using DataDownloader.Objects;
 using System;
 using System.Collections.Generic;
@@ -71,7 +72,7 @@ namespace DataDownloader.Helpers
 
         public static string GetFileHeader()
         {
-            return "Reanalysis data requested by Windographer Data Downloader 5.0.1";
+            return "Reanalysis data requested by Windographer Data Downloader " + VersionInformation.VERSION;
         }
 
         /// <summary>

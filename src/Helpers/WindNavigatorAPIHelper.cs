@@ -1,3 +1,4 @@
+using DataDownloader.Constants;
 using DataDownloader.Objects;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -172,7 +173,7 @@ namespace DataDownloader.Helpers
             {
                 if(showPopUps)
                 {
-                    MessageBox.Show("The username and password you entered is not valid. Please check your Account Settings and try again.\n\nIf you have not already done so, please register for a free Windnavigator account.", productName + " 5.0.1");
+                    MessageBox.Show("The username and password you entered is not valid. Please check your Account Settings and try again.\n\nIf you have not already done so, please register for a free Windnavigator account.", productName + " " + VersionInformation.VERSION);
                 }
                 return false;
             }
@@ -202,7 +203,7 @@ namespace DataDownloader.Helpers
             {
                 if (JsonConvert.DeserializeObject<RequestResponse>(response).response_status.status == -4)
                 {
-                    if (showPopUps && MessageBox.Show("No Windnavigator account matches the username and password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", productName + " 5.0.1", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    if (showPopUps && MessageBox.Show("No Windnavigator account matches the username and password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", productName + " " + VersionInformation.VERSION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         Process.Start("https://dashboards.vendor.example/register");
                     }
@@ -217,7 +218,7 @@ namespace DataDownloader.Helpers
 
             if(showPopUps)
             {
-                MessageBox.Show("Windographer Data Downloader cannot connect to the Windnavigator server.\n\nIf you are behind a firewall, on a corporate network with a proxy, or using a VPN connection that could be blocking communication please try connecting using a network without such limitations.\n\nPlease contact support@vendor.example if the problem persists.", productName + " 5.0.1");
+                MessageBox.Show("Windographer Data Downloader cannot connect to the Windnavigator server.\n\nIf you are behind a firewall, on a corporate network with a proxy, or using a VPN connection that could be blocking communication please try connecting using a network without such limitations.\n\nPlease contact support@vendor.example if the problem persists.", productName + " " + VersionInformation.VERSION);
             }
             
             return false;
@@ -282,7 +283,7 @@ namespace DataDownloader.Helpers
                 // Test for bad username/password combo
                 if (response.IndexOf("Incorrect user\\/pass") >= 0)
                 {
-                    if (MessageBox.Show("No Windnavigator account matches the username and/or password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", "Windographer Data Downloader 5.0.1", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                    if (MessageBox.Show("No Windnavigator account matches the username and/or password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", "Windographer Data Downloader " + VersionInformation.VERSION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         Process.Start("https://dashboards.vendor.example/register");
                     }
@@ -355,21 +356,18 @@ namespace DataDownloader.Helpers
         {
             // Create the request string
             CartDataListRequest r = new CartDataListRequest();
-            ProxySettings proxySettings = new ProxySettings();
 
             r.auth.pass = password;
             r.auth.user = username;
             r.fetch.item_id = itemID;
             r.fetch.type = "cart-data-list";
 
-            proxySettings = ps;
-
             // Make the JSON request
             var orderRequestMessage = Newtonsoft.Json.JsonConvert.SerializeObject(r);
             string response = "";
 
             // Send the JSON request
-            if (!SendJSONMessageToServer(orderRequestMessage, ref response, proxySettings))
+            if (!SendJSONMessageToServer(orderRequestMessage, ref response, ps))
             {
                 return false;
             }
@@ -412,7 +410,7 @@ namespace DataDownloader.Helpers
                         // Test for bad username/password combo
                         if (r2.response_status.message.IndexOf("Incorrect user/pass") >= 0)
                         {
-                            if (MessageBox.Show("No Windnavigator account matches the username and/or password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", "Windographer Data Downloader 5.0.1", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                            if (MessageBox.Show("No Windnavigator account matches the username and/or password you have entered. Please click Account Settings to correct your settings, and sign up for a free Windnavigator account if you have not already done so. \n\nWould you like to visit the Windnavigator website to sign up for a free account?", "Windographer Data Downloader " + VersionInformation.VERSION, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                             {
                                 Process.Start("https://dashboards.vendor.example/register");
                             }
