@@ -63,7 +63,7 @@ namespace DataDownloader.Tests
             Assert.Equal(2, notified.Count);
             Assert.Equal(service.ToString(), notified[0]);
 
-            service.ClerExceptionList();
+            service.ClearExceptionList();
             Assert.Empty(service.GetExceptionList());
         }
 

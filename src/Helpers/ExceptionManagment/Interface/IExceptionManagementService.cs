@@ -13,6 +13,6 @@ namespace DataDownloader.Helpers.ExceptionManagment.Interface
         /// Returns the service's live list, so changes made through it affect the stored reports.
         /// </summary>
         List<ExceptionManagementData> GetExceptionList();
-        void ClerExceptionList();
+        void ClearExceptionList();
     }
 }

@@ -87,7 +87,7 @@ namespace DataDownloader.Helpers.ExceptionManagment.Service
         /// <summary>
         ///     clears exception list
         /// </summary>
-        public void ClerExceptionList()
+        public void ClearExceptionList()
         {
             ExceptionList.Clear();
         }
